@@ -41,7 +41,7 @@ namespace ObleRio.UzaqDebaqHazir
             tools.Controls.Add(Ky.Btn("⚙  Addımları yarat", true, (s, e) => Build()));
             tools.Controls.Add(Ky.Btn("Nümunə", false, (s, e) => LoadDemo()));
 
-            var split = new SplitContainer { Dock = DockStyle.Fill, SplitterDistance = 380, Orientation = Orientation.Vertical };
+            var split = new SplitContainer { Dock = DockStyle.Fill, Orientation = Orientation.Vertical };
             var stPanel = new Panel { Dock = DockStyle.Fill, BackColor = Color.White, Padding = new Padding(1) };
             stPanel.Controls.Add(_steps);
             stPanel.Controls.Add(new Label { Text = "Çek-list (gördükcə işarələyin)", ForeColor = Color.White, BackColor = Ky.Dark, Dock = DockStyle.Top, Height = 26, TextAlign = ContentAlignment.MiddleLeft, Padding = new Padding(6, 0, 0, 0), Font = Ky.UiBold });
@@ -55,6 +55,9 @@ namespace ObleRio.UzaqDebaqHazir
             // the remaining space.
             Body.Controls.Add(split);
             Body.Controls.Add(tools);
+            // Set once the split has its docked size; on the 150 px default size 380 would be cut
+            // down and then scaled up with the window.
+            split.SplitterDistance = 380;
 
             // Fills both panes at startup so they are never empty.
             Build();
