@@ -6,13 +6,15 @@ EXE = src/UzaqDebaqHazir/bin/Debug/net48/UzaqDebaqHazir.exe
 TESTS = tests/UzaqDebaqHazir.Tests/bin/Debug/net48/UzaqDebaqHazir.Tests.dll
 RUNNER = $(HOME)/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe
 
-build:
-	gcc -shared -fPIC -o stubs/libdwmapi.dll.so stubs/dwmapi.c
-	dotnet build tests/UzaqDebaqHazir.Tests
+stubs/libdwmapi.dll.so: stubs/dwmapi.c
+	gcc -shared -fPIC -o $@ $<
 
-test: build
+# Building the tests builds the program too.
+test: stubs/libdwmapi.dll.so
+	dotnet build tests/UzaqDebaqHazir.Tests
 	$(STUBS) $(XVFB) mono $(RUNNER) $(TESTS)
 
 # Uses the display in DISPLAY, or a virtual one where there is none.
-run: build
+run: stubs/libdwmapi.dll.so
+	dotnet build src/UzaqDebaqHazir
 	$(STUBS) $(if $(DISPLAY),,$(XVFB)) mono $(EXE) $(ARGS)

@@ -25,7 +25,11 @@ namespace ObleRio.UzaqDebaqHazir.Tests
         {
             return c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
         }
-        private Button Button(string text) { return All(_form).OfType<Button>().Single(b => b.Text == text); }
+        private static Button Button(Control root, string text) { return All(root).OfType<Button>().Single(b => b.Text == text); }
+        private static void Raise(Control c, string handler, EventArgs e)
+        {
+            typeof(Control).GetMethod(handler, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(c, new object[] { e });
+        }
         private ComboBox Mode { get { return All(_form).OfType<ComboBox>().Single(); } }
         private TextBox Server { get { return All(_form).OfType<TextBox>().Single(t => t.GetType() == typeof(TextBox) && !t.Multiline); } }
         private NumericUpDown Port { get { return All(_form).OfType<NumericUpDown>().Single(); } }
@@ -38,7 +42,7 @@ namespace ObleRio.UzaqDebaqHazir.Tests
             var labels = All(_form).OfType<Label>().Select(l => l.Text).ToList();
             Assert.Contains("Uzaq Debaq Hazırlığı", labels);
             Assert.NotNull(All(_form).OfType<PictureBox>().Single().Image);
-            Assert.NotNull(Button("ObleRio haqqında"));
+            Assert.NotNull(Button(_form, "ObleRio haqqında"));
             Assert.Equal(380, All(_form).OfType<SplitContainer>().Single().SplitterDistance);
             Assert.Equal(ServerMode, Mode.Text);
             Assert.Equal(6, Steps.Items.Count);
@@ -51,7 +55,7 @@ namespace ObleRio.UzaqDebaqHazir.Tests
         {
             Server.Text = "APP-7";
             Port.Value = 2600;
-            Button("⚙  Addımları yarat").PerformClick();
+            Button(_form, "⚙  Addımları yarat").PerformClick();
             Assert.Equal(6, Steps.Items.Count);
             Assert.Contains("ragent.exe\" -debug -tcpport 2600", Commands);
             Assert.Contains("Адрес: APP-7:2600", Commands);
@@ -76,7 +80,7 @@ namespace ObleRio.UzaqDebaqHazir.Tests
         public void ABlankServerNameFallsBackToSrv1C()
         {
             Server.Text = "   ";
-            Button("⚙  Addımları yarat").PerformClick();
+            Button(_form, "⚙  Addımları yarat").PerformClick();
             Assert.Contains("Адрес: SRV-1C:1550", Commands);
         }
 
@@ -86,7 +90,7 @@ namespace ObleRio.UzaqDebaqHazir.Tests
             Mode.SelectedIndex = 2;
             Server.Text = "X";
             Port.Value = 2000;
-            Button("Nümunə").PerformClick();
+            Button(_form, "Nümunə").PerformClick();
             Assert.Equal(0, Mode.SelectedIndex);
             Assert.Equal("SRV-1C", Server.Text);
             Assert.Equal(1550, Port.Value);
@@ -100,9 +104,9 @@ namespace ObleRio.UzaqDebaqHazir.Tests
             var mark = All(_form).OfType<PictureBox>().Single();
             var ways = new Action[]
             {
-                () => Button("ObleRio haqqında").PerformClick(),
-                () => typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(mark, new object[] { EventArgs.Empty }),
-                () => typeof(Form).GetMethod("OnKeyDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(_form, new object[] { new KeyEventArgs(Keys.F1) }),
+                () => Button(_form, "ObleRio haqqında").PerformClick(),
+                () => Raise(mark, "OnClick", EventArgs.Empty),
+                () => Raise(_form, "OnKeyDown", new KeyEventArgs(Keys.F1)),
             };
             foreach (var open in ways)
             {
@@ -113,7 +117,7 @@ namespace ObleRio.UzaqDebaqHazir.Tests
                     timer.Stop();
                     var about = Application.OpenForms.OfType<KyAbout>().Single();
                     seen = All(about).OfType<Label>().Select(l => l.Text).ToList();
-                    All(about).OfType<Button>().Single(b => b.Text == "Bağla").PerformClick();
+                    Button(about, "Bağla").PerformClick();
                 };
                 timer.Start();
                 open();
@@ -132,7 +136,7 @@ namespace ObleRio.UzaqDebaqHazir.Tests
             using (var about = new KyAbout("T", "S", "A"))
             {
                 about.Show();
-                All(about).OfType<Button>().Single(b => b.Text == "oblerio.example saytına keç").PerformClick();
+                Button(about, "oblerio.example saytına keç").PerformClick();
             }
             for (int i = 0; i < 50 && new FileInfo(log).Length == 0; i++) Thread.Sleep(100);
             Assert.Equal(new[] { "https://oblerio.example" }, File.ReadAllLines(log));
