@@ -90,8 +90,8 @@ namespace ObleRio
 
             // Screenshot mode is on only when an argument starts with "--kyshot="; the rest of
             // that argument is the output file path.
-            int si = Array.FindIndex(Environment.GetCommandLineArgs(), a => a.StartsWith("--kyshot="));
-            if (si >= 0)
+            int shotArg = Array.FindIndex(Environment.GetCommandLineArgs(), a => a.StartsWith("--kyshot="));
+            if (shotArg >= 0)
             {
                 bool about = Array.IndexOf(Environment.GetCommandLineArgs(), "--kyabout") >= 0;
                 Shown += async (s, e) =>
@@ -105,7 +105,7 @@ namespace ObleRio
                     await Task.Delay(1500);
                     // A dialog opened by ShowCentered during preparation becomes the capture
                     // target instead of the main form.
-                    Form target = ShotTarget ?? (Form)this;
+                    Form target = ShotTarget ?? this;
                     if (about)
                     {
                         var a = new KyAbout(_title, _subtitle, _aboutText);
@@ -120,17 +120,16 @@ namespace ObleRio
                     target.Activate();
                     target.Refresh();
                     await Task.Delay(600);
-                    var r = target.Bounds;
-                    RECT rr;
+                    var bounds = target.Bounds;
                     // Attribute 9 asks DWM for the visible frame bounds. If the call fails
                     // (non-zero result), the Bounds from WinForms are used instead.
-                    if (DwmGetWindowAttribute(target.Handle, 9, out rr, Marshal.SizeOf(typeof(RECT))) == 0)
-                        r = Rectangle.FromLTRB(rr.L, rr.T, rr.R, rr.B);
-                    using (var bmp = new Bitmap(r.Width, r.Height))
+                    if (DwmGetWindowAttribute(target.Handle, 9, out RECT frame, Marshal.SizeOf(typeof(RECT))) == 0)
+                        bounds = Rectangle.FromLTRB(frame.Left, frame.Top, frame.Right, frame.Bottom);
+                    using (var bmp = new Bitmap(bounds.Width, bounds.Height))
                     {
-                        using (var g = Graphics.FromImage(bmp)) g.CopyFromScreen(r.Location, Point.Empty, r.Size);
+                        using (var g = Graphics.FromImage(bmp)) g.CopyFromScreen(bounds.Location, Point.Empty, bounds.Size);
                         // Substring(9) removes the "--kyshot=" prefix, which is 9 characters long.
-                        bmp.Save(Environment.GetCommandLineArgs()[si].Substring(9), System.Drawing.Imaging.ImageFormat.Png);
+                        bmp.Save(Environment.GetCommandLineArgs()[shotArg].Substring(9), System.Drawing.Imaging.ImageFormat.Png);
                     }
                     // Screenshot runs end the whole application once the file is written.
                     Application.Exit();
@@ -140,7 +139,7 @@ namespace ObleRio
 
         [DllImport("dwmapi.dll")]
         private static extern int DwmGetWindowAttribute(IntPtr hwnd, int attr, out RECT rect, int size);
-        private struct RECT { public int L, T, R, B; }
+        private struct RECT { public int Left, Top, Right, Bottom; }
 
         /// <summary>
         /// Subclasses override one of these to load sample data before the capture. The async
