@@ -197,15 +197,15 @@ namespace ObleRio
             var logo = new PictureBox { Image = Ky.Logo, SizeMode = PictureBoxSizeMode.Zoom, Size = new Size(200, 200), Margin = new Padding(0, 0, 16, 0) };
             var right = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, WrapContents = false, Margin = new Padding(0) };
 
-            Label L(string t, Font f, Color c, int w, Padding m)
+            Label WrappedLabel(string text, Font font, Color color, int maxWidth, Padding margin)
             {
                 // A zero maximum height with a fixed maximum width makes an auto-sized label wrap
                 // its text and grow downward.
-                return new Label { Text = t, Font = f, ForeColor = c, AutoSize = true, MaximumSize = new Size(w, 0), Margin = m };
+                return new Label { Text = text, Font = font, ForeColor = color, AutoSize = true, MaximumSize = new Size(maxWidth, 0), Margin = margin };
             }
-            right.Controls.Add(L(app, Ky.TitleFont, Ky.Dark, 424, new Padding(0, 4, 0, 2)));
-            right.Controls.Add(L("Versiya " + Ky.Version + " · pulsuz tətbiq", Ky.SubFont, Ky.Gray, 424, new Padding(2, 0, 0, 10)));
-            right.Controls.Add(L(aboutApp, Ky.UiFont, Ky.Dark, 424, new Padding(2, 0, 0, 0)));
+            right.Controls.Add(WrappedLabel(app, Ky.TitleFont, Ky.Dark, 424, new Padding(0, 4, 0, 2)));
+            right.Controls.Add(WrappedLabel("Versiya " + Ky.Version + " · pulsuz tətbiq", Ky.SubFont, Ky.Gray, 424, new Padding(2, 0, 0, 10)));
+            right.Controls.Add(WrappedLabel(aboutApp, Ky.UiFont, Ky.Dark, 424, new Padding(2, 0, 0, 0)));
 
             head.Controls.Add(logo, 0, 0);
             head.Controls.Add(right, 1, 0);
@@ -218,14 +218,14 @@ namespace ObleRio
                 using (var y = new SolidBrush(Ky.Yellow)) e.Graphics.FillRectangle(y, sep.Width * 62 / 100, 0, sep.Width, 3);
             };
             root.Controls.Add(sep);
-            root.Controls.Add(L("ObleRio – 1C proqramlaşdırma və təhsil mərkəzi", Ky.UiBold, Ky.Red, 640, new Padding(0, 0, 0, 6)));
-            root.Controls.Add(L(
+            root.Controls.Add(WrappedLabel("ObleRio – 1C proqramlaşdırma və təhsil mərkəzi", Ky.UiBold, Ky.Red, 640, new Padding(0, 0, 0, 6)));
+            root.Controls.Add(WrappedLabel(
                 "ObleRio Bakıda fəaliyyət göstərən komandadır: 1C proqramlaşdırma, sistem inteqrasiyası, n8n əsaslı biznes avtomatlaşdırması və 1C təlimləri (fərdi və korporativ kurslar) üzrə xidmət göstərir.",
                 Ky.UiFont, Ky.Dark, 640, new Padding(0, 0, 0, 8)));
-            root.Controls.Add(L(
+            root.Controls.Add(WrappedLabel(
                 "oblerio.example saytında pulsuz 1C emalları, onlayn alətlər (əmək haqqı, kredit, ƏDV kalkulyatorları, QR Studio), 1C xətaları kataloqu, kurs proqramı və məqalələr var. Bu tətbiq ObleRio tərəfindən pulsuz paylanır.",
                 Ky.UiFont, Ky.Dark, 640, new Padding(0, 0, 0, 8)));
-            root.Controls.Add(L("Sayt: oblerio.example   ·   Telefon: +994 12 555 01 23", Ky.UiFont, Ky.Gray, 640, new Padding(0, 0, 0, 12)));
+            root.Controls.Add(WrappedLabel("Sayt: oblerio.example   ·   Telefon: +994 12 555 01 23", Ky.UiFont, Ky.Gray, 640, new Padding(0, 0, 0, 12)));
 
             var btns = new FlowLayoutPanel { FlowDirection = FlowDirection.RightToLeft, Size = new Size(640, 40), Margin = new Padding(0) };
             var ok = Ky.Btn("Bağla", false, (s, e) => Close());
